@@ -1,0 +1,16 @@
+namespace ValreviaDiscovery
+{
+    using System.ServiceModel;
+
+    public class ServiceWrapper<T>
+    {
+        public ServiceWrapper(string host, string port)
+        {
+            ChannelFactory<T> factory = new ChannelFactory<T>(new NetTcpBinding(SecurityMode.None),
+                new EndpointAddress("net.tcp://" + host + ":" + port + "/" + typeof(T).Name));
+            Channel = factory.CreateChannel();
+        }
+
+        public T Channel { get; private set; }
+    }
+}
