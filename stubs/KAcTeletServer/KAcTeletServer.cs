@@ -45,10 +45,6 @@ namespace KAcTeletServer
             public ConArreglos(OperationDescription operacion) : base(operacion)
             {
             }
-            public override XmlObjectSerializer CreateSerializer(Type type, XmlDictionaryString name, XmlDictionaryString ns, IList<Type> knownTypes)
-            {
-                return new DataContractSerializer(type, name, ns, new List<Type>(knownTypes) { typeof(object[]) });
-            }
             public override XmlObjectSerializer CreateSerializer(Type type, string name, string ns, IList<Type> knownTypes)
             {
                 return new DataContractSerializer(type, name, ns, new List<Type>(knownTypes) { typeof(object[]) });
