@@ -182,6 +182,7 @@ namespace TormeBex.Tests
             using (Servidor propio = new Servidor())
             using (TalbeTorTelet registros = Conectar("ana", propio), sql = Conectar("luis", propio), rechazado = Conectar("", propio))
             {
+                // Not disposed: the .NET WCF client leaves its channel open after the failed send, and Close then throws.
                 TalbeTorTelet fecha = Conectar("eva", propio);
                 propio.Dispose();
                 propio.Iniciar();
