@@ -18,25 +18,25 @@ namespace TormeBex
         object g_data_in;
         object g_data_out;
         string g_Txterror;
-        string g_valueA;
-        string g_valueB;
+        string g_server;
+        string g_port;
 
         public TalbeTorTelet()
         {
         }
         private void InicializaServer()
         {
-            Set_Appserver(g_valueA, g_valueB);
+            Set_Appserver(g_server, g_port);
             if (ProgramLogin(g_data_in, out g_data_out, out g_Txterror) == 1)
             {
                 throw new COMException(g_Txterror);
             }
         }
-        public void Set_Appserver(string valueA, string valueB)
+        public void Set_Appserver(string server, string port)
         {
-            g_valueA = valueA;
-            g_valueB = valueB;
-            com = new ServiceWrapper<ServiceReference.IKAcTeletWCF>(valueA, valueB).Channel;
+            g_server = server;
+            g_port = port;
+            com = new ServiceWrapper<ServiceReference.IKAcTeletWCF>(server, port).Channel;
         }
         private void OnChannelFaulted(object sender, EventArgs e)
         {
