@@ -1,8 +1,6 @@
 namespace TormeBex
 {
     using System.Runtime.InteropServices;
-    using System;
-    using System.ServiceModel;
 
     [ComVisible(true)]
     [Guid("94A420AD-1C20-403B-8854-0904681A736C")]

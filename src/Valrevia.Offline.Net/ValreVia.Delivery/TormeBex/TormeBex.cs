@@ -1,6 +1,5 @@
 namespace TormeBex
 {
-    using System.Resources;
     using System;
     using System.ServiceModel;
     using System.Runtime.InteropServices;
