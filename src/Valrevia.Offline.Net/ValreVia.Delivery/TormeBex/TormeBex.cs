@@ -94,7 +94,7 @@ namespace TormeBex
                 Params = "";
             }
             object[] oArr;
-            if (Params is System.Object[] && !(Params is System.DBNull))
+            if (Params is System.Object[])
             {
                 oArr = (object[])Params;
             }
@@ -415,10 +415,7 @@ namespace TormeBex
             try
             {
                 object[] data_in = (Object[])pDataIN;
-
-                int retorno = com.GenerarRMT(data_in);
-
-                return retorno;
+                return com.GenerarRMT(data_in);
             }
             catch (FaultException ex)
             {
