@@ -1,7 +1,5 @@
 namespace TormeBex.ServiceReference
 {
-    using System;
-    using System.ServiceModel;
 
     [System.CodeDom.Compiler.GeneratedCodeAttribute("System.ServiceModel", "4.0.0.0")]
     [System.ServiceModel.ServiceContractAttribute(Namespace="http://valrevia", ConfigurationName="ServiceReference.IKAcTeletWCF", SessionMode=System.ServiceModel.SessionMode.Required)]
