@@ -1,6 +1,5 @@
 namespace TormeBex.ServiceReference
 {
-
     [System.CodeDom.Compiler.GeneratedCodeAttribute("System.ServiceModel", "4.0.0.0")]
     [System.ServiceModel.ServiceContractAttribute(Namespace="http://valrevia", ConfigurationName="ServiceReference.IKAcTeletWCF", SessionMode=System.ServiceModel.SessionMode.Required)]
     public interface IKAcTeletWCF
